@@ -1,5 +1,5 @@
-using Lenovo.VantageService.Utilities.Contract;
-using Lenovo.VantageService.Utilities.SerializeUtil;
+using Evritra.VantageService.Utilities.Contract;
+using Evritra.VantageService.Utilities.SerializeUtil;
 using ThinkAPSAddin.PayloadTypes;
 using System;
 using System.IO;

@@ -1,10 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Evritra.VantageService.Utilities;
 using Evritra.VantageService.Utilities.Contract;
 using ThinkAPSAddin.Entry;
 using ThinkAPSAddin.PayloadTypes;
-using APSTasks = ThinkAPSAddin.ContractHandlers.GetAPSSettings;
+using APSTasks = ThinkAPSAddin.GetAPSSettings;
 
 namespace ThinkAPSAddin.ContractHandlers
 {

@@ -1,7 +1,6 @@
-using Lenovo.Vantage.Addin;
-using Lenovo.VantageService.Utilities.Addin;
-using Lenovo.VantageService.Utilities.Contract;
-using Lenovo.VantageService.Utilities.DeviceAsync;
+using Evritra.Vantage.Addin;
+using Evritra.VantageService.Utilities.Addin;
+using Evritra.VantageService.Utilities.Contract;
 using ThinkAPSAddin.ContractHandlers;
 using System;
 using System.ComponentModel.Composition;

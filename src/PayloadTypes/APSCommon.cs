@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Lenovo.VantageService.Utilities.SerializeUtil;
-using Lenovo.VantageService.Utilities.Device;
-using Lenovo.VantageService.Utilities.Logger;
-using Lenovo.VantageService.Utilities.Proc;
+using Evritra.VantageService.Utilities.SerializeUtil;
 
 namespace ThinkAPSAddin.PayloadTypes
 {
