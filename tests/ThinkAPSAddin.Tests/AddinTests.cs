@@ -9,13 +9,6 @@ namespace ThinkAPSAddin.Tests
 {
     public class AddinTests : InFolder
     {
-        private const string Contract = "SystemManagement.APS";
-
-        private static Response Send(string command, string payload = null)
-        {
-            return RequestDispatcher.HandleRequest(new Request { Contract = Contract, Command = command, Payload = payload });
-        }
-
         [Fact]
         public void HostFindsTheAddinThroughMefAndItAnswers()
         {
