@@ -102,6 +102,7 @@ namespace ThinkAPSAddin.ContractHandlers
                     // return null, which throws and is reported as error code 3.
                     foreach (Setting setting in request.SettingList.FirstOrDefault().Setting)
                     {
+                        int earlier = ret;
                         if (setting.Key == APSContractConstants.Get.KeyName_APSState)
                         {
                             ret = m_SetAPSSetting.SetAPSState(setting.Value);
@@ -138,12 +139,13 @@ namespace ThinkAPSAddin.ContractHandlers
                         {
                             ret = m_SetAPSSetting.SetPSensorSetting(setting.Value);
                         }
+                        ret = earlier != 0 ? earlier : ret;
                     }
                 }
 
                 CommonResponse cr = new CommonResponse();
-                // Only the result of the last applied setting is reported, so an earlier failure
-                // such as -1 is hidden by a later success. With no matching key the value is 0.
+                // The first failure, such as -1, is reported; later settings are still applied.
+                // With no matching key the value is 0.
                 cr.Value = ret.ToString();
 
                 rs.Payload = cr.ToJson();
@@ -180,10 +182,12 @@ namespace ThinkAPSAddin.ContractHandlers
                 {
                     foreach (Setting setting in request.SettingList.FirstOrDefault().Setting)
                     {
+                        int earlier = ret;
                         if (setting.Key == APSContractConstants.Get.KeyName_SnoozeTimeSetting)
                         {
                             ret = m_SetAPSSetting.InvokeSnooze(setting.Value);
                         }
+                        ret = earlier != 0 ? earlier : ret;
                     }
                 }
 

@@ -67,13 +67,15 @@ namespace ThinkAPSAddin.Tests
             Assert.Equal("{\"ErrorCode\":\"0\"}", Set("Send-SnoozeCommand", "SnoozeTime", "180"));
             Assert.Contains("1 snoozing", File.ReadAllLines(StateFile));
             Assert.Equal("3", GetSettings()["SnoozeTime"]);
+            Assert.Equal("{\"ErrorCode\":\"-1\"}", Set("Send-SnoozeCommand", "SnoozeTime", "soon", "SnoozeTime", "180"));
         }
 
         [Fact]
-        public void SetAPSSettingAnswersMinusOneForAValueThatIsNotABoolean()
+        public void SetAPSSettingAnswersMinusOneForAValueThatIsNotABooleanEvenWhenALaterSettingSucceeds()
         {
-            Assert.Equal("{\"ErrorCode\":\"-1\"}", Set("Set-APSSetting", "IsAPSEnabled", "maybe"));
+            Assert.Equal("{\"ErrorCode\":\"-1\"}", Set("Set-APSSetting", "IsAPSEnabled", "maybe", "ManualSensitivitySetting", "3"));
             Assert.Equal("TRUE", GetSettings()["IsAPSEnabled"]);
+            Assert.Equal("3", GetSettings()["ManualSensitivitySetting"]);
         }
 
         [Theory]
