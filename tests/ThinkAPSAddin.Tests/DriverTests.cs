@@ -74,8 +74,9 @@ namespace ThinkAPSAddin.Tests
         public void SetAPSSettingAnswersMinusOneForAValueThatIsNotABooleanEvenWhenALaterSettingSucceeds()
         {
             Assert.Equal("{\"ErrorCode\":\"-1\"}", Set("Set-APSSetting", "IsAPSEnabled", "maybe", "ManualSensitivitySetting", "3"));
-            Assert.Equal("TRUE", GetSettings()["IsAPSEnabled"]);
-            Assert.Equal("3", GetSettings()["ManualSensitivitySetting"]);
+            Dictionary<string, string> settings = GetSettings();
+            Assert.Equal("TRUE", settings["IsAPSEnabled"]);
+            Assert.Equal("3", settings["ManualSensitivitySetting"]);
         }
 
         [Theory]
