@@ -65,7 +65,7 @@ namespace ThinkAPSAddin.ContractHandlers
             {
                 // Any failure drops the whole payload and reports only error code 3, so callers
                 // never see a partial capability list.
-                rs.ErrorCode = 3;
+                rs.ErrorCode = (int)ErrorCodeType.Unknown;
             }                     
 
             return rs;
@@ -153,7 +153,7 @@ namespace ThinkAPSAddin.ContractHandlers
             }
             catch (Exception)
             {
-                rs.ErrorCode = 3;
+                rs.ErrorCode = (int)ErrorCodeType.Unknown;
             }
 
             return rs;
@@ -199,7 +199,7 @@ namespace ThinkAPSAddin.ContractHandlers
             }
             catch (Exception)
             {
-                rs.ErrorCode = 3;
+                rs.ErrorCode = (int)ErrorCodeType.Unknown;
             }
 
             return rs;
