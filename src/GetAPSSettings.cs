@@ -380,10 +380,10 @@ namespace ThinkAPSAddin
                     return setting;
                 }
 
-                LPSHPMANUALSENSSET setSensitivity = Marshal.GetDelegateForFunctionPointer(pFun, typeof(LPSHPMANUALSENSSET)) as LPSHPMANUALSENSSET;
+                LPSHPMANUALSENSSET sensitivitySetting = Marshal.GetDelegateForFunctionPointer(pFun, typeof(LPSHPMANUALSENSSET)) as LPSHPMANUALSENSSET;
                 // The bool result is ignored. If the driver writes nothing, sensitivity stays 0
                 // and "0" is returned instead of the "2" fallback.
-                setSensitivity(MANUALSENS);
+                sensitivitySetting(MANUALSENS);
                 setting.Value = MANUALSENS.sensitivity.ToString();
             }
             catch
@@ -421,8 +421,8 @@ namespace ThinkAPSAddin
                     return setting;
                 }
 
-                LPSHPMANUALSENSSET setSensitivity = Marshal.GetDelegateForFunctionPointer(pFun, typeof(LPSHPMANUALSENSSET)) as LPSHPMANUALSENSSET;
-                setSensitivity(MANUALSENS);
+                LPSHPMANUALSENSSET sensitivitySetting = Marshal.GetDelegateForFunctionPointer(pFun, typeof(LPSHPMANUALSENSSET)) as LPSHPMANUALSENSSET;
+                sensitivitySetting(MANUALSENS);
                 setting.Value = MANUALSENS.range.ToString();
             }
             catch

@@ -204,14 +204,14 @@ namespace ThinkAPSAddin
                 if (sym == IntPtr.Zero)
                     return -3;
 
-                LPSHPSNOOZESET GetSnooze = (LPSHPSNOOZESET)Marshal.GetDelegateForFunctionPointer(sym, typeof(LPSHPSNOOZESET));
-                GetSnooze(ctrlData);
+                LPSHPSNOOZESET snoozeSetting = (LPSHPSNOOZESET)Marshal.GetDelegateForFunctionPointer(sym, typeof(LPSHPSNOOZESET));
+                snoozeSetting(ctrlData);
 
                 ctrlData.request_type = RequestType.SetData;
                 // Unlike SetSnoozeTimeSetting, this value is passed through with no
                 // minutes-to-seconds scaling.
                 ctrlData.snooze_time = Convert.ToUInt32(param);
-                GetSnooze(ctrlData);
+                snoozeSetting(ctrlData);
 
                 sym = NativeMethods.GetProcAddress(lib_sensor_dll, "ShockproofInvokeSnooze");
                 if (sym == IntPtr.Zero)
